@@ -346,7 +346,8 @@ public class LevelManager : MonoBehaviour
                         {
                             StopCoroutine(nextSpawnRoutine);
                         }
-                        nextSpawnRoutine = StartCoroutine(SpawnNext());
+                        // SpawnNext runs through at once and keeps its pending spawn in nextSpawnRoutine itself.
+                        StartCoroutine(SpawnNext());
                     }
                     else
                     {
