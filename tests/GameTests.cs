@@ -76,8 +76,7 @@ public class GameTests
     [Fact]
     public void PlayAndStartSpawnTheFirstWave()
     {
-        Boot();
-        Program.Command("play");
+        Play();
         Program.Command("start");
         string shown = Program.Command("wait 3");
         Assert.NotEmpty(Enemies());

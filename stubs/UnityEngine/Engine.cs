@@ -231,7 +231,7 @@ namespace UnityEngine
             go.destroyed = true;
             go.components.ForEach(c => c.destroyed = true);
             go.transform.parent = null;
-            Remove(go);
+            objects.Remove(go);
             foreach (Transform child in go.transform)
                 Kill(child.gameObject);
         }
