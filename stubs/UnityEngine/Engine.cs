@@ -184,11 +184,10 @@ namespace UnityEngine
             var copies = new Dictionary<Object, Object>();
             var root = Copy(original, parent, copies);
             foreach (var pair in copies.Where(p => p.Key is Component && !(p.Key is Transform)))
-                foreach (var field in pair.Key.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+                foreach (var field in pair.Key.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.DeclaringType != typeof(Object)))
                 {
                     var value = field.GetValue(pair.Key);
-                    if (field.DeclaringType != typeof(Object))
-                        field.SetValue(pair.Value, value is Object obj && copies.TryGetValue(obj, out var copy) ? copy : value);
+                    field.SetValue(pair.Value, value is Object obj && copies.TryGetValue(obj, out var copy) ? copy : value);
                 }
             if (position != null)
             {
