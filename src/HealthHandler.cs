@@ -28,8 +28,8 @@ public class HealthHandler : MonoBehaviour
         {
             // check canvas render mode
             Canvas canvas = hpBarInstance.GetComponent<Canvas>();
-            // Only an overlay canvas gets its worldCamera pointed at the current main camera.
-            if(canvas.renderMode == RenderMode.ScreenSpaceOverlay)
+            // Only a camera canvas gets its worldCamera pointed at the current main camera.
+            if(canvas.renderMode == RenderMode.ScreenSpaceCamera)
             {
                 if (canvas.worldCamera != Camera.main)
                 {

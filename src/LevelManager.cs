@@ -49,6 +49,7 @@ public class LevelManager : MonoBehaviour
     HashSet<int> bossIds;
 
     Coroutine nextSpawnRoutine;
+    Coroutine gameOverRoutine;
     HashSet<int> encounteredWaveEnemies;
 
     List<Level> levels;
@@ -256,10 +257,15 @@ public class LevelManager : MonoBehaviour
 
     void ClearLevel()
     {
-        // Stopping the pending spawn chain stops enemies from appearing after a reset.
+        // Stopping the pending spawn chain and game over keeps enemies and the game-over popup from
+        // appearing after a reset.
         if (nextSpawnRoutine != null)
         {
             StopCoroutine(nextSpawnRoutine);
+        }
+        if (gameOverRoutine != null)
+        {
+            StopCoroutine(gameOverRoutine);
         }
 
         if (player)
@@ -274,6 +280,7 @@ public class LevelManager : MonoBehaviour
         currentWave = 0;
         currentSubWave = 0;
         currentEnemy = 0;
+        encounteredWaveEnemies.Clear();
 
         isPaused = false;
         isGameOver = false;
@@ -372,7 +379,7 @@ public class LevelManager : MonoBehaviour
                 isGameOver = true;
                 isPlayInProgress = false;
                 scoreOverlay.GetComponent<ScoreHandler>().StopTimer();
-                StartCoroutine(ShowGameOver(1.5f));
+                gameOverRoutine = StartCoroutine(ShowGameOver(1.5f));
             }
         }
     }
@@ -416,15 +423,15 @@ public class LevelManager : MonoBehaviour
 
     IEnumerator SpawnNext(float delay = 0)
     {
-        // A paused start waits only one frame; the spawn then goes on even if still paused.
-        if (isPaused)
-        {
-            yield return null;
-        }
-
         if(delay>0)
         {
             yield return new WaitForSeconds(delay);
+        }
+
+        // A paused spawn waits until the game resumes.
+        while (isPaused)
+        {
+            yield return null;
         }
 
         var actWave = levels[currentLevel].waves[currentWave];

@@ -123,14 +123,18 @@ public class GameTests
     [Fact]
     public void PauseHoldsTheNextWaveUntilResume()
     {
-        Boot("level1 1 1\nwave\n0\nwave\n0\n");
+        Boot("level1 1 1\nwave\n00\nwave\n0\n");
         Program.Command("play");
         Program.Command("start");
         Program.Command("pause");
+        Program.Command("wait 2");
+        Assert.Single(Enemies());
         Clear();
         Assert.Contains("Wave: 01/02", Program.Command("wait 2"));
         Assert.Empty(Enemies());
         Program.Command("resume");
+        Assert.Single(Enemies());
+        Clear();
         Assert.Contains("Wave: 02/02", Program.Command("wait 0.1"));
         Assert.Single(Enemies());
     }

@@ -151,7 +151,8 @@ namespace UnityEngine
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera
     }
 
     public class RectTransform : Component
