@@ -37,7 +37,7 @@ public class HealthHandler : MonoBehaviour
                 }
             }
 
-            hpBarInstance.BroadcastMessage("OnNewHpPercent", (float)(actHp) / (float)(maxHp), SendMessageOptions.DontRequireReceiver);
+            hpBarInstance.BroadcastMessage("OnNewHpPercent", (float)actHp / maxHp, SendMessageOptions.DontRequireReceiver);
         }
     }
 
@@ -92,7 +92,7 @@ public class HealthHandler : MonoBehaviour
 
         // HP may go below zero; the fraction sent can then be negative.
         actHp -= damage;
-        float sendParam = (float)(actHp) / (float)(maxHp);
+        float sendParam = (float)actHp / maxHp;
         BroadcastMessage("OnNewHpPercent", sendParam, SendMessageOptions.DontRequireReceiver);
         if (sendToObject)
         {

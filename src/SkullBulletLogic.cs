@@ -34,7 +34,7 @@ public class SkullBulletLogic : MonoBehaviour
         transform.position = endPos;
         exploded = true;
         Transform explosion = transform.Find("Explosion");
-        explosion.GetComponent<Collider>().radius = range;
+        explosion.GetComponent<CapsuleCollider>().radius = range;
         explosion.gameObject.SetActive(true);
     }
 
